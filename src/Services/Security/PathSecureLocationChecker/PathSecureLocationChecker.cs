@@ -1,0 +1,30 @@
+using Installer.Core.Utilities.Logging;
+using Installer.Core.WindowsApi.Kernel32Api;
+using System;
+using System.Linq;
+
+namespace Installer.Core.Services.Security.PathSecureLocationChecker;
+
+public class PathSecureLocationChecker : IPathSecureLocationChecker
+{
+	private static string IntelProgramFilesLocation = System.IO.Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ProgramFiles), "Intel");
+
+	public bool IsSafeLocation(string path)
+	{
+		try
+		{
+			var directoryPath = System.IO.Path.GetDirectoryName(path);
+			if (directoryPath == null) return false;
+
+			if (directoryPath.StartsWith(IntelProgramFilesLocation, StringComparison.OrdinalIgnoreCase)) return true;
+
+			return !Constants.UnsafeSpecialFoldersWithSubFolders.Any(f => directoryPath.StartsWith(Environment.GetFolderPath(f), StringComparison.OrdinalIgnoreCase))
+				   && !Constants.UnsafeSpecialFolders.Any(f => directoryPath.Equals(Environment.GetFolderPath(f), StringComparison.OrdinalIgnoreCase));
+		}
+		catch (Exception ex)
+		{
+			Logger.Exception(ex, "Something went while checking if path is in safe location.");
+		}
+		return false;
+	}
+}

@@ -1,0 +1,16 @@
+using System;
+
+namespace Installer.Core.WindowsApi.Advapi32Api;
+
+public class ServiceStatus
+{
+	public SERVICE_STATUS SERVICE_STATUS;
+}
+
+public class ServiceAction(SC_ACTION sC_ACTION)
+{
+	public ActionType ActionType => (ActionType)SERVICE_ACTION.Type;
+	public TimeSpan ActionDelay => TimeSpan.FromMilliseconds(SERVICE_ACTION.Delay);
+
+	private SC_ACTION SERVICE_ACTION { get; set; } = sC_ACTION;
+}
