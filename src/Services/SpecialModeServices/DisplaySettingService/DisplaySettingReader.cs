@@ -41,7 +41,7 @@ public class DisplaySettingReader : IDisplaySettingReader
 		{
 			Logger.Message("Setting display current settings.");
 			var dev = new User32.DEVMODE1();
-			var result = User32.SafeEnumDisplaySettings(null, User32.ENUM_CURRENT_SETTINGS, ref dev);
+			var result = User32.SafeEnumDisplaySettings(null, User32.EnumCurrentSettings, ref dev);
 			var actualDisplaySetting = new DisplaySetting()
 			{
 				Width = dev.dmPelsWidth,

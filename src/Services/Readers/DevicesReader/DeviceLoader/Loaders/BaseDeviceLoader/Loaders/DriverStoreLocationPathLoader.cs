@@ -1,6 +1,5 @@
 using Installer.Core.Services.Readers.DevicesReader.DeviceHelpers.DeviceManagerApi;
 using Installer.Core.Services.Readers.DevicesReader.DeviceDrivers.BaseData;
-using Installer.Core.Services.Readers.DevicesReader.DeviceHelpers.DeviceDriver;
 using Installer.Core.Services.Readers.DevicesReader.DeviceHelpers.DeviceDriverStoreLocator;
 using Installer.Core.Services.Readers.DevicesReader.DeviceHelpers.DevicePropertyLoader;
 using Installer.Core.Services.Readers.DevicesReader.DeviceModels;

@@ -1,6 +1,5 @@
 using Installer.Core.Services.Readers.DevicesReader.DeviceHelpers.StringToIdentifierConverter;
 using Installer.Core.Services.Readers.DevicesReader.DeviceDrivers.BaseData;
-using Installer.Core.Services.Readers.DevicesReader.DeviceLoader.Loaders.DisplayDeviceLoader.Utilities;
 using Installer.Core.Services.Readers.DevicesReader.DeviceModels;
 
 namespace Installer.Core.Services.Readers.DevicesReader.DeviceLoader.Loaders.DisplayDeviceLoader.Loaders;

@@ -1,6 +1,5 @@
 using Installer.Core.Services.Readers.DevicesReader.DeviceHelpers.DeviceManagerApi;
 using Installer.Core.Services.Readers.DevicesReader.DeviceDrivers.BaseData;
-using Installer.Core.Services.Readers.DevicesReader.DeviceLoader.Loaders.DisplayDeviceLoader.Utilities;
 using Installer.Core.Services.Readers.DevicesReader.DeviceHelpers.DevicePropertyLoader;
 using Installer.Core.Services.Readers.DevicesReader.DeviceModels;
 using Installer.Core.Models.InfFileApiModels.Sections.Models.Identifiers.Factory;

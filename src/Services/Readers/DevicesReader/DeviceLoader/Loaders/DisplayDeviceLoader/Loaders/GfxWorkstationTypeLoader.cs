@@ -1,6 +1,5 @@
 using System.Text.RegularExpressions;
 using Installer.Core.Services.Readers.DevicesReader.DeviceDrivers.BaseData;
-using Installer.Core.Services.Readers.DevicesReader.DeviceLoader.Loaders.DisplayDeviceLoader.Utilities;
 using Installer.Core.Services.Readers.DevicesReader.DeviceModels;
 using Installer.Core.Utilities.Logging;
 

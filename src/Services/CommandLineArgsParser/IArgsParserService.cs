@@ -1,0 +1,6 @@
+namespace Installer.Core.Services.CommandLineArgsParser;
+
+public interface IArgsParserService
+{
+    ParsedSwitches ParsedSwitches { get; }
+}

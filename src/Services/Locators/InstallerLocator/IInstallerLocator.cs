@@ -1,0 +1,6 @@
+namespace Installer.Core.Services.Locators.InstallerLocator;
+
+public interface IInstallerLocator
+{
+    DirectoryInfo LocateDriverPackageDirectory();
+}

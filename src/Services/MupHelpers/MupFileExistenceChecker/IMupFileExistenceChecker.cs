@@ -1,0 +1,6 @@
+namespace Installer.Core.Services.MupHelpers.MupFileExistenceChecker;
+
+public interface IMupFileExistenceChecker
+{
+    bool MupFileExists { get; }
+}

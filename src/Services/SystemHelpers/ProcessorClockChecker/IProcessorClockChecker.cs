@@ -1,0 +1,6 @@
+namespace Installer.Core.Services.SystemHelpers.ProcessorClockChecker;
+
+public interface IProcessorClockChecker
+{
+    uint GetProcessorMaxClock();
+}

@@ -1,0 +1,6 @@
+namespace Installer.Core.Services.SystemHelpers.SystemDeterminer;
+
+public interface ISystemDeterminer
+{
+    bool IsAnyWindowsServer();
+}

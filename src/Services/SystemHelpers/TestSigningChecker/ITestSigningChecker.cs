@@ -1,0 +1,6 @@
+namespace Installer.Core.Services.SystemHelpers.TestSigningChecker;
+
+public interface ITestSigningChecker
+{
+    bool? IsTestSigningEnabled();
+}
