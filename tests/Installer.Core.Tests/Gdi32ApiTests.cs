@@ -15,12 +15,13 @@ public class Gdi32ApiTests
     public void KmQueryDevicesKeepsOnlyVendorAdapter()
     {
         var device = Assert.Single(Gdi32Api.KmQueryDevices()!.Value.Devices);
-        Assert.Equal((0x8086, 0x56a0, 0x2Au, 1), (device.vendor_id, device.dev_id, device.luid.LowPart, device.luid.HighPart));
+        Assert.Equal((0x8086, 0x56a0, 0x2Au, 1), ((int)device.vendor_id, (int)device.dev_id, device.luid.LowPart, device.luid.HighPart));
         Assert.Equal((3u, 0u, 1u), (device.address.bus, device.address.device, device.address.function));
         Assert.Equal(new[] { "Intel(R) Arc(TM) A770 Graphics", "Intel Video BIOS", "Internal", "Intel(R) Arc(TM) Graphics Family" },
             new[] { device.adapter_name, device.bios_name, device.dac_type, device.chip_type });
-        Assert.Equal(new nuint[] { 17179869184, 0, 8589934592 }, new[] { device.memory.dedicated_video_memory_size,
-            device.memory.dedicated_system_memory_size, device.memory.shared_system_memory_size });
+        var memory = device.memory;
+        Assert.Equal("17179869184 0 8589934592",
+            $"{memory.dedicated_video_memory_size} {memory.dedicated_system_memory_size} {memory.shared_system_memory_size}");
     }
 
     [Fact]
