@@ -18,7 +18,7 @@ public class PathSecureLocationChecker : IPathSecureLocationChecker
 
 			if (directoryPath.StartsWith(IntelProgramFilesLocation, StringComparison.OrdinalIgnoreCase)) return true;
 
-			return !Constants.UnsafeSpecialFoldersWithSubFolders.Any(f => directoryPath.StartsWith(Environment.GetFolderPath(f), StringComparison.OrdinalIgnoreCase))
+			return !Constants.UnsafeSpecialFoldersWithSubFolders.Any(f => Environment.GetFolderPath(f) is { Length: > 0 } folder && directoryPath.StartsWith(folder, StringComparison.OrdinalIgnoreCase))
 				   && !Constants.UnsafeSpecialFolders.Any(f => directoryPath.Equals(Environment.GetFolderPath(f), StringComparison.OrdinalIgnoreCase));
 		}
 		catch (Exception ex)
