@@ -1,5 +1,23 @@
 using Installer.Core.Models.InfFileApiModels.Sections.Models.Identifiers.Factory;
+using Installer.Core.Services.AppStartupDefiner;
+using Installer.Core.Services.Collectors.CommandLineArgsCollector;
+using Installer.Core.Services.Collectors.DeviceBundleCollector;
 using Installer.Core.Services.Collectors.DeviceCollector;
+using Installer.Core.Services.Collectors.DriverCollector;
+using Installer.Core.Services.Collectors.DriverCollector.Helpers;
+using Installer.Core.Services.Collectors.DriverCollector.InstallerDriverCollector;
+using Installer.Core.Services.CommandLineArgsParser;
+using Installer.Core.Services.ConsoleManager;
+using Installer.Core.Services.DeviceInfFileMatcher;
+using Installer.Core.Services.DeviceInfFileMatcher.CompatibilityValidator;
+using Installer.Core.Services.DeviceInfFileMatcher.CompatibilityValidator.Validators;
+using Installer.Core.Services.DeviceInfFileMatcher.DriverStoreInfSelector;
+using Installer.Core.Services.DeviceInfFileMatcher.InstallerInfSelector.Selectors.DisplayClassSelector.CustomSelectors;
+using Installer.Core.Services.Locators.DriverStoreLocator;
+using Installer.Core.Services.Locators.FileLocator;
+using Installer.Core.Services.Locators.InstallerLocator;
+using Installer.Core.Services.Locators.LogFileLocator;
+using Installer.Core.Services.MupHelpers.MupFileExistenceChecker;
 using Installer.Core.Services.Readers.DevicesReader;
 using Installer.Core.Services.Readers.DevicesReader.DeviceDrivers.BaseData;
 using Installer.Core.Services.Readers.DevicesReader.DeviceHelpers.DeviceDriverStoreLocator;
@@ -11,6 +29,9 @@ using Installer.Core.Services.Readers.DevicesReader.DeviceLoader.Loaders.BaseDev
 using Installer.Core.Services.Readers.DevicesReader.DeviceLoader.Loaders.DisplayDeviceLoader;
 using Installer.Core.Services.Readers.DevicesReader.DeviceLoader.Loaders.DisplayDeviceLoader.Loaders;
 using Installer.Core.Services.Readers.Helpers.ManufacturerDefiner;
+using Installer.Core.Services.Readers.InfFilesReader;
+using Installer.Core.Services.Readers.InfFilesReader.InfFileHelpers.GfxPurposeDefiner;
+using Installer.Core.Services.Security.PathSecureLocationChecker;
 using Microsoft.Extensions.DependencyInjection;
 
 namespace Installer.Core.Extensions;
@@ -45,6 +66,36 @@ public static class ServiceCollectionExtensions
                 .AddSingleton<IDeviceFactory, DeviceFactory>()
                 .AddSingleton<IDevicesCollector, DevicesCollector>()
                 .AddSingleton<IDeviceDetailsPreparer, DeviceDetailsPreparer>();
+
+        // Switches, console and log files, which the Logger is prepared with.
+        services.AddSingleton<ICommandLineArgsCollector, CommandLineArgsCollector>()
+                .AddSingleton<IArgsParserService, ArgsParserService>()
+                .AddSingleton<IAppStartupTypeDefiner, AppStartupTypeDefiner>()
+                .AddSingleton<IConsoleManager, ConsoleManager>()
+                .AddSingleton<ILogFileLocator, LogFileLocator>();
+
+        // INF files beside the installer and in the DriverStore.
+        services.AddSingleton<IInfFileFactory, InfFileFactory>()
+                .AddSingleton<IFileLocator, FileLocator>()
+                .AddSingleton<IInstallerLocator, InstallerLocator>()
+                .AddSingleton<IDriverStoreLocator, DriverStoreLocator>()
+                .AddSingleton<IMupFileExistenceChecker, MupFileExistenceChecker>()
+                .AddSingleton<IPathSecureLocationChecker, PathSecureLocationChecker>()
+                .AddSingleton<IInfFileLogger, InfFileLogger>()
+                .AddSingleton<IInstallerDriverCollector, InstallerDriverCollector>()
+                .AddSingleton<IDriverStoreDriverCollector, DriverStoreDriverCollector>()
+                .AddSingleton<IGfxDchPurposeDefiner, GfxDchPurposeDefiner>();
+
+        // Devices paired with the INF files that support them.
+        services.AddSingleton<IOperatingSystemInfValidator, OperatingSystemInfValidator>()
+                .AddSingleton<IIdentifierInfValidator, IdentifierInfValidator>()
+                .AddSingleton<ICompatibilityValidationManager, CompatibilityValidationManager>()
+                .AddSingleton<IDriverStoreInfFileSelector, DriverStoreInfFileSelector>()
+                .AddSingleton<ICustomSelector, LegacyInfSelector>()
+                .AddSingleton<ICustomSelector, OneCoreInfSelector>()
+                .AddSingleton<ICustomSelector, UnifiedInfSelector>()
+                .AddSingleton<IDeviceInfFileMatcher, DeviceInfFileMatcher>()
+                .AddSingleton<IDeviceBundleCollector, DeviceBundleCollector>();
 
         return services;
     }

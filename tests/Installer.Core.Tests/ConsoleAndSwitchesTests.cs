@@ -11,7 +11,7 @@ namespace Installer.Core.Tests;
 
 public class ConsoleAndSwitchesTests
 {
-    private sealed class Args(params string[] args) : ICommandLineArgsCollector
+    internal sealed class Args(params string[] args) : ICommandLineArgsCollector
     {
         public ICollection<string> GetCommandLineArgs() => args;
     }
