@@ -1,4 +1,6 @@
 using System.Text.RegularExpressions;
+using Installer.Core.Services.Collectors.DriverCollector.Helpers;
+using Installer.Core.Services.Readers.InfFilesReader.InfFileModels;
 using Installer.Core.Utilities.Logging;
 using Xunit;
 
@@ -52,5 +54,16 @@ public class LoggingTests
         var log = Read(file);
         Assert.Single(Regex.Matches(log, "Logging started on"));
         Assert.Single(Regex.Matches(log, "Logging completed on"));
+    }
+
+    [Fact]
+    public void InfFileLoggerListsTheInfFilesUnderItsHeader()
+    {
+        var file = NewLogFile();
+        Logger.PrepareLogger(null, null, [file]);
+
+        new InfFileLogger().Log("INF files in installer location:", [new InfFile("/pkg/a.inf"), new InfFile("/pkg/b.inf")]);
+
+        Assert.Contains("INF files in installer location:\n{\n\t\"/pkg/a.inf\",\n\t\"/pkg/b.inf\",\n}", Read(file).Replace("\r\n", "\n"));
     }
 }
