@@ -21,7 +21,7 @@ public class ServiceHelpersTests
     [Theory]
     [InlineData(null, "Auto")]
     [InlineData("Disabled", "Disabled")]
-    public void StartModeIsChangedThroughWmi(string startupType, string expected)
+    public void StartModeIsChangedThroughWmi(string? startupType, string expected)
     {
         SystemHelpersTests.UseRegistry(SystemHelpersTests.Wmi + @"Win32_Service\svc]
 ""Name""=""svc""

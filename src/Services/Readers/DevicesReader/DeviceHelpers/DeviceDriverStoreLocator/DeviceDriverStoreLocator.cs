@@ -10,8 +10,6 @@ namespace Installer.Core.Services.Readers.DevicesReader.DeviceHelpers.DeviceDriv
 /// </summary>
 public class DeviceDriverStoreLocator : IDeviceDriverStoreLocator
 {
-    private const int ErrorInsufficientBuffer = 122;
-
     public string Locate(string infFileName)
     {
         try
@@ -22,7 +20,7 @@ public class DeviceDriverStoreLocator : IDeviceDriverStoreLocator
                 return buffer.ToString();
             }
 
-            if (Marshal.GetLastWin32Error() == ErrorInsufficientBuffer)
+            if (Marshal.GetLastWin32Error() == SetupApi.ErrorInsufficientBuffer)
             {
                 buffer = new StringBuilder((int)requiredSize);
                 if (SetupApi.SetupGetInfDriverStoreLocation(infFileName, IntPtr.Zero, null, buffer, requiredSize, out _))

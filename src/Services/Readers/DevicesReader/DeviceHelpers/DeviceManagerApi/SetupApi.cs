@@ -10,6 +10,8 @@ internal static class SetupApi
 {
     private const string SetupApiDll = "setupapi.dll";
 
+    public const int ErrorInsufficientBuffer = 122;
+
     public const uint DigcfPresent = 0x00000002;
     public const uint DigcfAllClasses = 0x00000004;
 

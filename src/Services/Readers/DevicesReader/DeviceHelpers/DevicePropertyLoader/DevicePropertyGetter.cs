@@ -11,8 +11,6 @@ namespace Installer.Core.Services.Readers.DevicesReader.DeviceHelpers.DeviceProp
 /// </summary>
 public class DevicePropertyGetter : IDevicePropertyGetter
 {
-    private const int ErrorInsufficientBuffer = 122;
-
     public T TryGetProperty<T>(DEVPROPKEY propertyKey, DeviceInfo deviceInfo)
     {
         try
@@ -23,7 +21,7 @@ public class DevicePropertyGetter : IDevicePropertyGetter
             }
 
             if (!SetupApi.SetupDiGetDeviceProperty(deviceInfo.DeviceInfoSet.Handle, ref deviceInfo.DeviceInfoData, ref propertyKey,
-                    out _, null, 0, out uint requiredSize, 0) && Marshal.GetLastWin32Error() != ErrorInsufficientBuffer)
+                    out _, null, 0, out uint requiredSize, 0) && Marshal.GetLastWin32Error() != SetupApi.ErrorInsufficientBuffer)
             {
                 return default;
             }
