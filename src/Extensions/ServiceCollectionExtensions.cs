@@ -6,6 +6,8 @@ using Installer.Core.Services.Collectors.DeviceCollector;
 using Installer.Core.Services.Collectors.DriverCollector;
 using Installer.Core.Services.Collectors.DriverCollector.Helpers;
 using Installer.Core.Services.Collectors.DriverCollector.InstallerDriverCollector;
+using Installer.Core.Services.Collectors.LanguageCollector;
+using Installer.Core.Services.Collectors.MemoryDumpCollector;
 using Installer.Core.Services.CommandLineArgsParser;
 using Installer.Core.Services.ConsoleManager;
 using Installer.Core.Services.DeviceInfFileMatcher;
@@ -32,6 +34,13 @@ using Installer.Core.Services.Readers.Helpers.ManufacturerDefiner;
 using Installer.Core.Services.Readers.InfFilesReader;
 using Installer.Core.Services.Readers.InfFilesReader.InfFileHelpers.GfxPurposeDefiner;
 using Installer.Core.Services.Security.PathSecureLocationChecker;
+using Installer.Core.Services.SpecialModeServices.DisplaySettingService;
+using Installer.Core.Services.SystemHelpers.BitlockerStatusChecker;
+using Installer.Core.Services.SystemHelpers.MediaPlayerExistenceChecker;
+using Installer.Core.Services.SystemHelpers.ProcessorClockChecker;
+using Installer.Core.Services.SystemHelpers.SystemDeterminer;
+using Installer.Core.Services.SystemHelpers.TestSigningChecker;
+using Installer.Core.WindowsApi.DbghelpApi;
 using Microsoft.Extensions.DependencyInjection;
 
 namespace Installer.Core.Extensions;
@@ -96,6 +105,26 @@ public static class ServiceCollectionExtensions
                 .AddSingleton<ICustomSelector, UnifiedInfSelector>()
                 .AddSingleton<IDeviceInfFileMatcher, DeviceInfFileMatcher>()
                 .AddSingleton<IDeviceBundleCollector, DeviceBundleCollector>();
+
+        // Display modes: read, checked, coded and applied.
+        services.AddSingleton<IDisplaySettingReader, DisplaySettingReader>()
+                .AddSingleton<IDisplaySettingValidator, DisplaySettingValidator>()
+                .AddSingleton<IDisplaySettingDecoder, DisplaySettingDecoder>()
+                .AddSingleton<IDisplayResolutionSetter, DisplayResolutionSetter>();
+
+        // Memory dumps, written beside the additional log file.
+        services.AddSingleton<IDbhelpApi, DbghelpApi>()
+                .AddSingleton<IMemoryDumpCollector, MemoryDumpCollector>();
+
+        // System checks.
+        services.AddSingleton<IBitlockerStatusChecker, BitlockerStatusChecker>()
+                .AddSingleton<IProcessorClockChecker, ProcessorClockChecker>()
+                .AddSingleton<IMediaPlayerExistenceChecker, MediaPlayerExistenceChecker>()
+                .AddSingleton<ISystemDeterminer, SystemDeterminer>()
+                .AddSingleton<ITestSigningChecker, TestSigningChecker>();
+
+        // The installer's language.
+        services.AddSingleton<ILanguageCollector, LanguageCollector>();
 
         return services;
     }

@@ -2,6 +2,7 @@ using Installer.Core.Models;
 using Installer.Core.Models.Enums;
 using Installer.Core.Services.SpecialModeServices.DisplaySettingService;
 using Installer.Core.WindowsApi.User32Api;
+using Microsoft.Extensions.DependencyInjection;
 using Xunit;
 
 namespace Installer.Core.Tests;
@@ -10,7 +11,8 @@ public class DisplaySettingTests
 {
     private static readonly DisplaySetting Full = Mode(1920, 1080, 32, 60);
     private static readonly DisplaySetting Small = Mode(1280, 720, 32, 60);
-    private readonly DisplaySettingReader _reader = new();
+    private readonly IServiceProvider _services = TestEnvironment.Services();
+    private IDisplaySettingReader Reader => _services.GetRequiredService<IDisplaySettingReader>();
 
     public DisplaySettingTests() => TestEnvironment.Set("USER32_STANDIN_DISPLAY",
         TestEnvironment.WriteTempFile("mode=1920x1080x32x60\nmode=1280x720x32x60\ncurrent=1920x1080x32x60\n"));
@@ -21,14 +23,14 @@ public class DisplaySettingTests
     [Fact]
     public void ReaderListsModesAndReadsCurrentOne()
     {
-        Assert.Equal(new[] { Full, Small }, _reader.EnumAvailableDisplayModes());
-        Assert.Equal(Full, _reader.GetActualDisplaySetting());
+        Assert.Equal(new[] { Full, Small }, Reader.EnumAvailableDisplayModes());
+        Assert.Equal(Full, Reader.GetActualDisplaySetting());
     }
 
     [Fact]
     public void ValidatorAcceptsOnlyListedModes()
     {
-        var validator = new DisplaySettingValidator(_reader);
+        var validator = _services.GetRequiredService<IDisplaySettingValidator>();
         Assert.True(validator.IsSettingValid(Small));
         Assert.False(validator.IsSettingValid(Mode(800, 600, 16, 75)));
     }
@@ -36,7 +38,7 @@ public class DisplaySettingTests
     [Fact]
     public void DecoderGivesResolutionCode()
     {
-        var decoder = new DisplaySettingDecoder();
+        var decoder = _services.GetRequiredService<IDisplaySettingDecoder>();
         Assert.Equal("1280x720x32x60", decoder.DecodeToResCode(Small));
         Assert.Null(decoder.DecodeToResCode(null));
     }
@@ -47,9 +49,9 @@ public class DisplaySettingTests
     public void SetterAppliesListedModeAndRestoresOldOneOtherwise(int width, int height, short bitsPerPixel, int frameRate, bool listed)
     {
         var mode = Mode(width, height, bitsPerPixel, frameRate);
-        var result = new DisplayResolutionSetter(_reader).ApplyDisplaySetting(mode);
+        var result = _services.GetRequiredService<IDisplayResolutionSetter>().ApplyDisplaySetting(mode);
         Assert.Equal(listed, result.OperationResult == OperationResult.Success);
-        Assert.Equal(listed ? mode : Full, _reader.GetActualDisplaySetting());
+        Assert.Equal(listed ? mode : Full, Reader.GetActualDisplaySetting());
     }
 
     [Fact]

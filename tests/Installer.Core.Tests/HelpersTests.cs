@@ -2,6 +2,7 @@ using System.Globalization;
 using Installer.Core.Extensions;
 using Installer.Core.Helpers.VersionComparing;
 using Installer.Core.Services.Collectors.LanguageCollector;
+using Microsoft.Extensions.DependencyInjection;
 using Xunit;
 using static Installer.Core.Extensions.FileOperationsExtensions;
 
@@ -114,9 +115,9 @@ public class HelpersTests
         try
         {
             CultureInfo.CurrentUICulture = new CultureInfo("is-IS");
-            Assert.Equal("en-US", new LanguageCollector().InstallerCulture.Name);
+            Assert.Equal("en-US", TestEnvironment.Services().GetRequiredService<ILanguageCollector>().InstallerCulture.Name);
             CultureInfo.CurrentUICulture = new CultureInfo("pl-PL");
-            Assert.Equal("pl-PL", new LanguageCollector().InstallerCulture.Name);
+            Assert.Equal("pl-PL", TestEnvironment.Services().GetRequiredService<ILanguageCollector>().InstallerCulture.Name);
         }
         finally
         {

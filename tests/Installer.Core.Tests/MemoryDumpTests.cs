@@ -3,6 +3,7 @@ using System.Text;
 using Installer.Core.Services.Collectors.MemoryDumpCollector;
 using Installer.Core.Services.Locators.LogFileLocator;
 using Installer.Core.WindowsApi.DbghelpApi;
+using Microsoft.Extensions.DependencyInjection;
 using Xunit;
 
 namespace Installer.Core.Tests;
@@ -11,7 +12,12 @@ public class MemoryDumpTests
 {
     private const MINIDUMP_TYPE DumpType = MINIDUMP_TYPE.MiniDumpWithDataSegs | MINIDUMP_TYPE.MiniDumpWithThreadInfo;
 
-    private static MemoryDumpCollector Collector(string additionalLogFile) => new(new LogFileLocator { AdditionalLogFilePath = additionalLogFile }, new DbghelpApi());
+    private static IMemoryDumpCollector Collector(string additionalLogFile)
+    {
+        var services = TestEnvironment.Services();
+        services.GetRequiredService<ILogFileLocator>().AdditionalLogFilePath = additionalLogFile;
+        return services.GetRequiredService<IMemoryDumpCollector>();
+    }
 
     [Theory]
     [InlineData("current")]

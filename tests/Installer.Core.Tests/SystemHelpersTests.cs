@@ -10,6 +10,7 @@ using Installer.Core.Services.SystemHelpers.MediaPlayerExistenceChecker;
 using Installer.Core.Services.SystemHelpers.ProcessorClockChecker;
 using Installer.Core.Services.SystemHelpers.SystemDeterminer;
 using Installer.Core.Services.SystemHelpers.TestSigningChecker;
+using Microsoft.Extensions.DependencyInjection;
 using Xunit;
 
 namespace Installer.Core.Tests;
@@ -33,7 +34,7 @@ public class SystemHelpersTests
     {
         UseRegistry(Wmi + @"Security\MicrosoftVolumeEncryption\Win32_EncryptableVolume\C]
 ""DeviceID""=""\\\\?\\Volume{1}\\""" + status);
-        Assert.Equal(expected, new BitlockerStatusChecker().GetBitlockerStatus());
+        Assert.Equal(expected, TestEnvironment.Services().GetRequiredService<IBitlockerStatusChecker>().GetBitlockerStatus());
     }
 
     [Fact]
@@ -45,7 +46,7 @@ public class SystemHelpersTests
 ""MaxClockSpeed""=dword:00000960
 " + Wmi + @"Win32_Processor\CPU2]
 ""MaxClockSpeed""=dword:00000000");
-        Assert.Equal(2400u, new ProcessorClockChecker().GetProcessorMaxClock());
+        Assert.Equal(2400u, TestEnvironment.Services().GetRequiredService<IProcessorClockChecker>().GetProcessorMaxClock());
     }
 
     [Theory]
@@ -57,7 +58,7 @@ public class SystemHelpersTests
     {
         UseRegistry($@"[HKEY_LOCAL_MACHINE\SOFTWARE\Microsoft\Active Setup\Installed Components\{component}]
 ""IsInstalled""=dword:{installed:x8}");
-        Assert.Equal(expected, new MediaPlayerExistenceChecker().MediaPlayerExists());
+        Assert.Equal(expected, TestEnvironment.Services().GetRequiredService<IMediaPlayerExistenceChecker>().MediaPlayerExists());
     }
 
     [Theory]
@@ -67,7 +68,7 @@ public class SystemHelpersTests
     {
         UseRegistry($@"[HKEY_LOCAL_MACHINE\SOFTWARE\Microsoft\Windows NT\CurrentVersion]
 ""ProductName""=""{product}""");
-        Assert.Equal(expected, new SystemDeterminer().IsAnyWindowsServer());
+        Assert.Equal(expected, TestEnvironment.Services().GetRequiredService<ISystemDeterminer>().IsAnyWindowsServer());
     }
 
     [Theory]
@@ -77,7 +78,7 @@ public class SystemHelpersTests
     public void TestSigningIsReadFromStartOptions(string options, bool? expected)
     {
         UseRegistry(@"[HKEY_LOCAL_MACHINE\SYSTEM\CurrentControlSet\Control]" + options);
-        Assert.Equal(expected, new TestSigningChecker().IsTestSigningEnabled());
+        Assert.Equal(expected, TestEnvironment.Services().GetRequiredService<ITestSigningChecker>().IsTestSigningEnabled());
     }
 
     [Theory]

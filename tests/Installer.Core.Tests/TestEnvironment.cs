@@ -1,4 +1,6 @@
 using System.Runtime.InteropServices;
+using Installer.Core.Extensions;
+using Microsoft.Extensions.DependencyInjection;
 using Xunit;
 
 // The stand-ins read their machine from files named by environment variables, which are shared by the whole process.
@@ -30,6 +32,9 @@ public static class TestEnvironment
         File.WriteAllText(path, content);
         return path;
     }
+
+    /// <summary>The library as a caller composes it.</summary>
+    public static IServiceProvider Services() => new ServiceCollection().AddInstallerCore().BuildServiceProvider();
 
     public static DirectoryInfo CreateTempDirectory() => Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N")));
 }
