@@ -34,5 +34,6 @@ public class Gdi32ApiTests
         using var self = Process.GetCurrentProcess();
         Assert.Equal(count, contexts.Count);
         Assert.Contains(contexts, c => c.ProcessId == Environment.ProcessId && c.ProcessName == self.ProcessName);
+        Assert.Empty(Gdi32Api.GetGscContextInfo(state, 0));
     }
 }

@@ -666,7 +666,7 @@ namespace Installer.Core.WindowsApi.Gdi32Api
             kmEscape.Type = D3DKMT_ESCAPETYPE.D3DKMT_ESCAPE_DRIVERPRIVATE;
             kmEscape.PrivateDriverDataSize = (uint)escapeDataStore;
             var byteStructure = GetByteArrayWithSpecifiedSize(pGscEscapeData, escapeDataStore);
-            IntPtr uPtr = Marshal.AllocHGlobal((int)kmEscape.PrivateDriverDataSize);
+            IntPtr uPtr = Marshal.AllocHGlobal(Math.Max(escapeDataStore, Marshal.SizeOf(typeof(GFX_ESCAPE_FWU_QUERY_ACTIVE_CTX_INFO_DATA))));
             try
             {
                Marshal.Copy(byteStructure, 0, uPtr, (int)kmEscape.PrivateDriverDataSize);
@@ -1126,7 +1126,7 @@ namespace Installer.Core.WindowsApi.Gdi32Api
          IntPtr ptr = IntPtr.Zero;
          try
          {
-            ptr = Marshal.AllocHGlobal(rawSize);
+            ptr = Marshal.AllocHGlobal(Math.Max(rawSize, Marshal.SizeOf(typeof(T))));
             Marshal.StructureToPtr(item, ptr, true);
             byte[] byteArr = new byte[rawSize];
             Marshal.Copy(ptr, byteArr, 0, rawSize);
