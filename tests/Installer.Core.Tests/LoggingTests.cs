@@ -57,6 +57,13 @@ public class LoggingTests
     }
 
     [Fact]
+    public void CallingMethodAndClassAreTheCallersOwn()
+    {
+        Assert.Equal(nameof(CallingMethodAndClassAreTheCallersOwn), LoggerHelpers.GetCallingMethodName());
+        Assert.Equal(nameof(LoggingTests), LoggerHelpers.GetCallingClassName());
+    }
+
+    [Fact]
     public void InfFileLoggerListsTheInfFilesUnderItsHeader()
     {
         var file = NewLogFile();

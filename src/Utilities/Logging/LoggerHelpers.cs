@@ -44,7 +44,7 @@ public static class LoggerHelpers
 	{
 		if (stackFrame == null) return false;
 		var type = stackFrame.GetMethod()?.DeclaringType;
-		if (typeof(ILoggerFactory).IsAssignableFrom(type)) return false;
+		if (typeof(ILoggerFactory).IsAssignableFrom(type) || type == typeof(LoggerHelpers)) return false;
 		return !(type?.Name.Equals("Logger", StringComparison.OrdinalIgnoreCase) ?? false);
 	}
 
