@@ -11,7 +11,7 @@ public static class ArrayExtensions
 
     public static void ForEach(this Array array, Action<Array, int[]> action)
     {
-        if (array?.LongLength == 0)
+        if ((array?.LongLength ?? 0) == 0)
         {
             return;
         }

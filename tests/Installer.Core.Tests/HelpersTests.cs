@@ -89,6 +89,8 @@ public class HelpersTests
         var visited = new List<string>();
         new int[2, 3].ForEach((_, position) => visited.Add($"{position[0]}{position[1]}"));
         Assert.Equal(new[] { "00", "10", "01", "11", "02", "12" }, visited);
+        ((Array)null).ForEach((_, _) => visited.Add("null"));
+        Assert.Equal(6, visited.Count);
 
         Assert.True(new[] { 4, 5 }.TryGetElement(1, out var found));
         Assert.Equal(5, found);
