@@ -11,12 +11,13 @@ namespace Installer.Core.Tests;
 public class ModelsTests
 {
     [Fact]
-    public void DeviceDetailsPreparer_DescribesDevices_AndAnEmptyList()
+    public void DeviceDetailsPreparer_DescribesDevices_SkipsNulls_AndAnEmptyList()
     {
         var preparer = new DeviceDetailsPreparer();
         var devices = new IDevice[]
         {
             new BaseDevice(null) { DisplayName = "Graphics", Version = "31.0.1", DeviceInstancePath = @"PCI\VEN_8086", Manufacturer = "Intel" },
+            null,
             new BaseDevice(null) { DisplayName = "Audio" },
         };
 

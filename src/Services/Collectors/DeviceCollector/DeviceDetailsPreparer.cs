@@ -30,7 +30,7 @@ namespace Installer.Core.Services.Collectors.DeviceCollector
                     builder.AppendLine("  EMPTY");
                 }
 
-                foreach (var device in devices.GroupBy(c => c.ClassGuid).SelectMany(c => c))
+                foreach (var device in devices.GroupBy(c => c?.ClassGuid).SelectMany(c => c))
                 {
                     if (device is null)
                     {
