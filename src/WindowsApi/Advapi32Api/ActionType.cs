@@ -5,8 +5,8 @@ namespace Installer.Core.WindowsApi.Advapi32Api;
 /// </summary>
 public enum ActionType
 {
-    NONE = 0,
-    RESTART = 1,
-    REBOOT = 2,
-    RUN_COMMAND = 3
+	NONE = 0,
+	RESTART = 1,
+	REBOOT = 2,
+	RUN_COMMAND = 3
 }

@@ -8,6 +8,6 @@ namespace Installer.Core.WindowsApi.Advapi32Api;
 [StructLayout(LayoutKind.Sequential)]
 public struct SC_ACTION
 {
-    public int Type;
-    public uint Delay;
+	public int Type;
+	public uint Delay;
 }

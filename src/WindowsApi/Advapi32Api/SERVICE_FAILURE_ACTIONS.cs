@@ -8,9 +8,9 @@ namespace Installer.Core.WindowsApi.Advapi32Api;
 [StructLayout(LayoutKind.Sequential, CharSet = CharSet.Unicode)]
 public struct SERVICE_FAILURE_ACTIONS
 {
-    public uint dwResetPeriod;
-    public string lpRebootMsg;
-    public string lpCommand;
-    public uint cActions;
-    public IntPtr lpsaActions;
+	public uint dwResetPeriod;
+	public string lpRebootMsg;
+	public string lpCommand;
+	public uint cActions;
+	public IntPtr lpsaActions;
 }

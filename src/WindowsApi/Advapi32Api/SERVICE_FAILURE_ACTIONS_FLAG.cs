@@ -8,6 +8,6 @@ namespace Installer.Core.WindowsApi.Advapi32Api;
 [StructLayout(LayoutKind.Sequential)]
 public struct SERVICE_FAILURE_ACTIONS_FLAG
 {
-    [MarshalAs(UnmanagedType.Bool)]
-    public bool fFailureActionsOnNonCrashFailures;
+	[MarshalAs(UnmanagedType.Bool)]
+	public bool fFailureActionsOnNonCrashFailures;
 }

@@ -8,11 +8,11 @@ namespace Installer.Core.WindowsApi.Advapi32Api;
 [StructLayout(LayoutKind.Sequential)]
 public struct SERVICE_STATUS
 {
-    public uint dwServiceType;
-    public uint dwCurrentState;
-    public uint dwControlsAccepted;
-    public uint dwWin32ExitCode;
-    public uint dwServiceSpecificExitCode;
-    public uint dwCheckPoint;
-    public uint dwWaitHint;
+	public uint dwServiceType;
+	public uint dwCurrentState;
+	public uint dwControlsAccepted;
+	public uint dwWin32ExitCode;
+	public uint dwServiceSpecificExitCode;
+	public uint dwCheckPoint;
+	public uint dwWaitHint;
 }

@@ -2,5 +2,5 @@ namespace Installer.Core.Services.Security.PathSecureLocationChecker;
 
 public interface IPathSecureLocationChecker
 {
-    bool IsSafeLocation(string path);
+	bool IsSafeLocation(string path);
 }

@@ -5,5 +5,5 @@ namespace Installer.Core.Services.SpecialModeServices.DisplaySettingService;
 
 public interface IDisplayResolutionSetter
 {
-    IOperationResult ApplyDisplaySetting(DisplaySetting setting);
+	IOperationResult ApplyDisplaySetting(DisplaySetting setting);
 }

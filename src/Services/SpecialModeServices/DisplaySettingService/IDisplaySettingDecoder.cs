@@ -4,5 +4,5 @@ namespace Installer.Core.Services.SpecialModeServices.DisplaySettingService;
 
 public interface IDisplaySettingDecoder
 {
-    string? DecodeToResCode(DisplaySetting setting);
+	string? DecodeToResCode(DisplaySetting setting);
 }

@@ -4,7 +4,7 @@ namespace Installer.Core.Services.SpecialModeServices.DisplaySettingService;
 
 public interface IDisplaySettingReader
 {
-    ICollection<DisplaySetting> EnumAvailableDisplayModes();
+	ICollection<DisplaySetting> EnumAvailableDisplayModes();
 
-    DisplaySetting? GetActualDisplaySetting();
+	DisplaySetting? GetActualDisplaySetting();
 }

@@ -4,5 +4,5 @@ namespace Installer.Core.Services.SpecialModeServices.DisplaySettingService;
 
 public interface IDisplaySettingValidator
 {
-    bool IsSettingValid(DisplaySetting setting);
+	bool IsSettingValid(DisplaySetting setting);
 }

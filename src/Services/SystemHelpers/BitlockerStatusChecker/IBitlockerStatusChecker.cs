@@ -4,5 +4,5 @@ namespace Installer.Core.Services.SystemHelpers.BitlockerStatusChecker;
 
 public interface IBitlockerStatusChecker
 {
-    ProtectionStatus? GetBitlockerStatus();
+	ProtectionStatus? GetBitlockerStatus();
 }

@@ -2,5 +2,5 @@ namespace Installer.Core.Services.SystemHelpers.MediaPlayerExistenceChecker;
 
 public interface IMediaPlayerExistenceChecker
 {
-    bool MediaPlayerExists();
+	bool MediaPlayerExists();
 }

@@ -2,5 +2,5 @@ namespace Installer.Core.Services.SystemHelpers.ProcessorClockChecker;
 
 public interface IProcessorClockChecker
 {
-    uint GetProcessorMaxClock();
+	uint GetProcessorMaxClock();
 }
