@@ -105,13 +105,7 @@ public class InfFileFactory : IInfFileFactory
             var hardwareId = _identifierFactory.CreateIdentifier(line.GetValue(1));
             if (hardwareId is not null)
             {
-                modelsSection.ModelsEntries.Add(new ModelsEntry
-                {
-                    DeviceDescription = line.Key,
-                    InstallSectionName = line.GetValue(0),
-                    HardwareId = hardwareId,
-                    CompatibleIds = line.Values.Skip(2).Select(id => _identifierFactory.CreateIdentifier(id)).Where(i => i is not null).ToList()
-                });
+                modelsSection.ModelsEntries.Add(new ModelsEntry { HardwareId = hardwareId });
             }
         }
 

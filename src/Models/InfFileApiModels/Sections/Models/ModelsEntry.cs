@@ -3,15 +3,9 @@ using Installer.Core.Models.InfFileApiModels.Sections.Models.Identifiers.Identif
 namespace Installer.Core.Models.InfFileApiModels.Sections.Models;
 
 /// <summary>
-/// One device of a models section: device-description = install-section-name, hw-id[, compatible-id...].
+/// One device of a models section, device-description = install-section-name, hw-id[, compatible-id...]: its hardware ID.
 /// </summary>
 public class ModelsEntry
 {
-    public string DeviceDescription { get; set; }
-
-    public string InstallSectionName { get; set; }
-
     public IIdentifier HardwareId { get; set; }
-
-    public IList<IIdentifier> CompatibleIds { get; set; } = new List<IIdentifier>();
 }

@@ -1,7 +1,7 @@
 namespace Installer.Core.Models.InfFileApiModels.Sections.Models;
 
 /// <summary>
-/// The parts of a models section decoration NT[Architecture][.[OSMajorVersion][.[OSMinorVersion][.[ProductType]
+/// The version, product type and build parts of a models section decoration NT[Architecture][.[OSMajorVersion][.[OSMinorVersion][.[ProductType]
 /// [.[SuiteMask][.[BuildNumber]]]]]]; a part that is left out is empty.
 /// </summary>
 public class TargetOSVersion
@@ -11,25 +11,17 @@ public class TargetOSVersion
         var parts = decoration.Split(Constants.TargetOsVersionSeparator);
         string Part(int index) => index < parts.Length ? parts[index].Trim() : string.Empty;
 
-        Architecture = Part(0).StartsWith(Constants.NTBasedSystem, StringComparison.OrdinalIgnoreCase)
-            ? Part(0)[Constants.NTBasedSystem.Length..]
-            : Part(0);
         OSMajorVersion = Part(1);
         OSMinorVersion = Part(2);
         ProductType = Part(3);
-        SuiteMask = Part(4);
         BuildNumber = Part(5);
     }
-
-    public string Architecture { get; }
 
     public string OSMajorVersion { get; }
 
     public string OSMinorVersion { get; }
 
     public string ProductType { get; }
-
-    public string SuiteMask { get; }
 
     public string BuildNumber { get; }
 }

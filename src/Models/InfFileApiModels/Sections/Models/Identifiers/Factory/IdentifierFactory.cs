@@ -8,7 +8,7 @@ namespace Installer.Core.Models.InfFileApiModels.Sections.Models.Identifiers.Fac
 public class IdentifierFactory : IIdentifierFactory
 {
     private static readonly Regex PciIdentifierPattern = new(
-        @"^PCI\\VEN_(?<ven>[0-9A-F]{4})(&DEV_(?<dev>[0-9A-F]{4}))?(&SUBSYS_(?<subsys>[0-9A-F]{8}))?(&REV_(?<rev>[0-9A-F]{2}))?",
+        @"^PCI\\VEN_[0-9A-F]{4}",
         RegexOptions.IgnoreCase | RegexOptions.Compiled);
 
     public IIdentifier CreateIdentifier(string identifier, IdentifierType identifierType)
@@ -43,13 +43,6 @@ public class IdentifierFactory : IIdentifierFactory
 
     private static PciIdentifier CreatePciIdentifier(string identifier)
     {
-        Match match = PciIdentifierPattern.Match(identifier);
-        if (!match.Success)
-        {
-            return null;
-        }
-
-        string Part(string name) => match.Groups[name].Success ? match.Groups[name].Value : null;
-        return new PciIdentifier(identifier, Part("ven"), Part("dev"), Part("subsys"), Part("rev"));
+        return PciIdentifierPattern.IsMatch(identifier) ? new PciIdentifier(identifier) : null;
     }
 }
