@@ -103,13 +103,6 @@ void *SetupDiGetClassDevsW(const GUID *classGuid, const uint16_t *enumerator, vo
     }
     free(line);
     fclose(f);
-    if (classGuid && !(flags & 4)) {   /* DIGCF_ALLCLASSES off: only the given class */
-        uint32_t m = 0;
-        for (uint32_t i = 0; i < set->n; i++)
-            if (!memcmp(&set->d[i].cls, classGuid, sizeof(GUID))) set->d[m++] = set->d[i];
-            else for (int k = 0; k < NKEY; k++) free(set->d[i].v[k]);
-        set->n = m;
-    }
     return set;
 }
 

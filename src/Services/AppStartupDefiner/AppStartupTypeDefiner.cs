@@ -1,5 +1,4 @@
 using System;
-using System.Collections.Generic;
 using System.Diagnostics;
 using Installer.Core.Extensions;
 using Installer.Core.Models.Enums;
@@ -25,8 +24,7 @@ public class AppStartupTypeDefiner : IAppStartupTypeDefiner
     {
         try
         {
-            var visitedIds = new HashSet<int>();
-            for (var process = currentProcess.Parent(); process != null && visitedIds.Add(process.Id); process = process.Parent())
+            for (var process = currentProcess.Parent(); process != null; process = process.Parent())
             {
                 if (FromProcessName(process.ProcessName) is StartUpType.CommandLinePrompt or StartUpType.WindowsPowerShell)
                 {
@@ -60,7 +58,7 @@ public class AppStartupTypeDefiner : IAppStartupTypeDefiner
     private static StartUpType FromProcessName(string processName) => processName.ToLowerInvariant() switch
     {
         "cmd" => StartUpType.CommandLinePrompt,
-        "powershell" or "pwsh" => StartUpType.WindowsPowerShell,
+        "powershell" => StartUpType.WindowsPowerShell,
         "explorer" => StartUpType.WindowsExplorer,
         "devenv" => StartUpType.DebugVisualStudio,
         _ => StartUpType.Undefined

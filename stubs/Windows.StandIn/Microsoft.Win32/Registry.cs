@@ -6,5 +6,5 @@ public static class Registry
     public static readonly RegistryKey LocalMachine = new("HKEY_LOCAL_MACHINE");
 
     public static object GetValue(string keyName, string valueName, object defaultValue) =>
-        RegistryFile.Values(keyName) is { } values ? values.GetValueOrDefault(valueName ?? "", defaultValue) : null;
+        RegistryFile.Values(keyName) is { } values ? values.GetValueOrDefault(valueName, defaultValue) : null;
 }

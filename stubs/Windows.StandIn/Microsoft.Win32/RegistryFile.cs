@@ -23,7 +23,7 @@ internal static class RegistryFile
             var keys = Load(_path = Environment.GetEnvironmentVariable("WINDOWS_STANDIN_REGISTRY"));
             Open(keys, key)[name] = value;
             File.WriteAllLines(_path, [Header, .. keys.SelectMany(k => new[] { "", $"[{k.Key}]" }
-                .Concat(k.Value.Select(v => $"{(v.Key == "" ? "@" : Quote(v.Key))}={Format(v.Value)}")))]);
+                .Concat(k.Value.Select(v => $"{Quote(v.Key)}={Format(v.Value)}")))]);
             (_keys, _stamp) = (keys, File.GetLastWriteTimeUtc(_path));
         }
     }
@@ -47,30 +47,20 @@ internal static class RegistryFile
     {
         var keys = new Dictionary<string, Dictionary<string, object>>(StringComparer.OrdinalIgnoreCase);
         Dictionary<string, object> current = null;
-        var lines = File.Exists(path) ? File.ReadAllLines(path) : [];
-        for (int n = 0; n < lines.Length; n++)
+        foreach (var line in (File.Exists(path) ? File.ReadAllLines(path) : []).Select(l => l.Trim()))
         {
-            var line = lines[n].Trim();
-            while (line.EndsWith('\\') && n + 1 < lines.Length)
-            {
-                line = line[..^1] + lines[++n].Trim();
-            }
-
             if (line.StartsWith('[') && line.EndsWith(']'))
             {
                 current = Open(keys, line[1..^1]);
             }
-            else if (current is not null && (line.StartsWith('"') || line.StartsWith("@=")))
+            else if (current is not null && line.StartsWith('"'))
             {
-                int i = line[0] == '@' ? 1 : 0;
-                var name = i == 1 ? "" : ReadQuoted(line, ref i);
+                int i = 0;
+                var name = ReadQuoted(line, ref i);
                 var data = line[(i + 1)..];
                 i = 0;
                 object value = data.StartsWith('"') ? ReadQuoted(data, ref i)
                     : data.StartsWith("dword:", StringComparison.OrdinalIgnoreCase) ? (int)Convert.ToUInt32(data[6..], 16)
-                    : data.StartsWith("hex(7):", StringComparison.OrdinalIgnoreCase) ? Encoding.Unicode.GetString(data[7..]
-                        .Split(',', StringSplitOptions.RemoveEmptyEntries | StringSplitOptions.TrimEntries).Select(b => Convert.ToByte(b, 16)).ToArray())
-                        .Split('\0', StringSplitOptions.RemoveEmptyEntries)
                     : null;
                 if (value is not null)
                 {
@@ -109,7 +99,6 @@ internal static class RegistryFile
     private static string Format(object value) => value switch
     {
         int i => $"dword:{i:x8}",
-        string[] a => "hex(7):" + string.Join(",", Encoding.Unicode.GetBytes(string.Concat(a.Select(s => s + "\0")) + "\0").Select(b => b.ToString("x2"))),
         _ => Quote(value.ToString()),
     };
 }

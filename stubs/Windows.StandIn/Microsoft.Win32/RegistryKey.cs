@@ -12,7 +12,7 @@ public sealed class RegistryKey : IDisposable
     public object GetValue(string name) => GetValue(name, null);
 
     public object GetValue(string name, object defaultValue) =>
-        RegistryFile.Values(_name) is { } values ? values.GetValueOrDefault(name ?? "", defaultValue) : defaultValue;
+        RegistryFile.Values(_name) is { } values ? values.GetValueOrDefault(name, defaultValue) : defaultValue;
 
     public void Dispose()
     {

@@ -2,7 +2,7 @@
 // and the comparisons and casts that Gdi32Api.cs uses.
 namespace PInvoke;
 
-public struct NTSTATUS : IEquatable<NTSTATUS>
+public struct NTSTATUS
 {
     public NTSTATUS(int value) => Value = value;
 
@@ -23,11 +23,7 @@ public struct NTSTATUS : IEquatable<NTSTATUS>
 
     public static bool operator !=(NTSTATUS left, NTSTATUS right) => left.Value != right.Value;
 
-    public bool Equals(NTSTATUS other) => Value == other.Value;
-
-    public override bool Equals(object obj) => obj is NTSTATUS other && Equals(other);
+    public override bool Equals(object obj) => obj is NTSTATUS other && Value == other.Value;
 
     public override int GetHashCode() => Value;
-
-    public override string ToString() => $"0x{Value:X8}";
 }
