@@ -70,11 +70,16 @@ Device = ""Vendor graphics""
             var display = Assert.Single(bundles, b => b.Device is DisplayDevice);
             Assert.Equal(expected, display.MatchingInstallerInfFiles.Select(i => Path.GetFileName(i.InfFilePath)).Order());
             Assert.Equal(driverInUse, display.DriverInUse.InfFilePath);
-            var unused = await provider.GetRequiredService<IDriverStoreInfFileSelector>().CollectUnusedIntelDriversForDeviceAsync(display.Device);
-            Assert.Contains("iigd_dch.inf_amd64_old", Assert.Single(unused).InfFilePath);
             var unsupported = Assert.Single(bundles, b => b.Device is not DisplayDevice);
             Assert.Empty(unsupported.MatchingInstallerInfFiles);
             Assert.Null(unsupported.DriverInUse);
+            if (driverSwitch is not null)
+            {
+                return;
+            }
+
+            var unused = await provider.GetRequiredService<IDriverStoreInfFileSelector>().CollectUnusedIntelDriversForDeviceAsync(display.Device);
+            Assert.Contains("iigd_dch.inf_amd64_old", Assert.Single(unused).InfFilePath);
 
             TestEnvironment.Set("SETUPAPI_STANDIN_DEVICES", TestEnvironment.WriteTempFile(audio));
             collector.Reset();

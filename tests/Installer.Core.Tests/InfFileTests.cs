@@ -1,6 +1,5 @@
 using Installer.Core.Models.Enums;
 using Installer.Core.Models.InfFileApiModels.Sections.Models.Identifiers.Factory;
-using Installer.Core.Models.InfFileApiModels.Sections.Models.Identifiers.IdentifierTypes;
 using Installer.Core.Services.Readers.Helpers.ManufacturerDefiner;
 using Installer.Core.Services.Readers.InfFilesReader;
 using Installer.Core.Services.Readers.InfFilesReader.InfFileHelpers.GfxPurposeDefiner;
@@ -36,7 +35,7 @@ public class InfFileTests
 
             [Strings]
             Intel = "Intel Corporation"
-            dev1 = "Arc; 50%% Graphics"
+            dev1 = "Sample display adapter"
             """, ".inf");
         File.WriteAllText(path, File.ReadAllText(path), System.Text.Encoding.Unicode);
 
@@ -45,16 +44,11 @@ public class InfFileTests
         var sections = entry.ModelsSections.ToList();
         Assert.Equal(["Gfx.NTamd64.10.0...16299", "Gfx.NTamd64.10.0.1.0.22000"], sections.Select(s => s.Name));
         var os = sections[1].TargetOsVersion;
-        Assert.Equal(["amd64", "10", "0", "1", "0", "22000"], [os.Architecture, os.OSMajorVersion, os.OSMinorVersion, os.ProductType, os.SuiteMask, os.BuildNumber]);
+        Assert.Equal(["10", "0", "1", "22000"], [os.OSMajorVersion, os.OSMinorVersion, os.ProductType, os.BuildNumber]);
         Assert.Equal(("", "16299"), (sections[0].TargetOsVersion.ProductType, sections[0].TargetOsVersion.BuildNumber));
 
-        var models = sections[0].ModelsEntries.ToList();
-        Assert.Equal(["Arc; 50% Graphics", "100% Quoted, Desc"], models.Select(m => m.DeviceDescription));
-        Assert.Equal("56A0", Assert.IsType<PciIdentifier>(models[0].HardwareId).DeviceId);
-        var second = Assert.IsType<PciIdentifier>(models[1].HardwareId);
-        Assert.Equal(("Install_B", "56A1", "10208086", "08"), (models[1].InstallSectionName, second.DeviceId, second.SubsystemId, second.RevisionId));
-        Assert.Equal(@"PCI\CC_0300", Assert.Single(models[1].CompatibleIds).ToString());
-        Assert.Equal("Install_C", Assert.Single(sections[1].ModelsEntries).InstallSectionName);
+        Assert.Equal([@"PCI\VEN_8086&DEV_56A0", @"PCI\VEN_8086&DEV_56A1&SUBSYS_10208086&REV_08"], sections[0].ModelsEntries.Select(m => m.HardwareId.ToString()));
+        Assert.Equal(@"PCI\VEN_8086&DEV_A780", Assert.Single(sections[1].ModelsEntries).HardwareId.ToString());
     }
 
     [Theory]

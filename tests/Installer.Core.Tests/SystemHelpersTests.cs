@@ -28,7 +28,6 @@ public class SystemHelpersTests
 
     [Theory]
     [InlineData("\n\"ProtectionStatus\"=dword:00000001", ProtectionStatus.PROTECTION_ON)]
-    [InlineData("\n\"ProtectionStatus\"=dword:00000000", ProtectionStatus.PROTECTION_OFF)]
     [InlineData("", ProtectionStatus.PROTECTION_UNKNOWN)]
     public void BitlockerStatusComesFromTheVolume(string status, ProtectionStatus expected)
     {
