@@ -1,4 +1,3 @@
-using Installer.Core.Extensions;
 using Installer.Core.Models.Enums;
 using Installer.Core.Models.InfFileApiModels.Sections.Models.Identifiers.IdentifierTypes;
 using Installer.Core.Services.Collectors.DeviceCollector;
@@ -32,7 +31,7 @@ ProblemCode=0
     {
         TestEnvironment.Set("SETUPAPI_STANDIN_DEVICES", TestEnvironment.WriteTempFile(devices));
         SystemHelpersTests.UseRegistry(registry);
-        return new ServiceCollection().AddInstallerCore().BuildServiceProvider();
+        return TestEnvironment.Services();
     }
 
     [Fact]
