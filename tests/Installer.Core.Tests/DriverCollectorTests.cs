@@ -72,5 +72,17 @@ public class DriverCollectorTests
 
         Assert.True(checker.IsSafeLocation(Path.Combine(TestEnvironment.CreateTempDirectory().FullName, "x.inf")));
         Assert.False(checker.IsSafeLocation(Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.UserProfile), "x.inf")));
+
+        // Here the vendor's Program Files folder is the relative "Intel", so "Intel/../x.inf" is a file of the working folder.
+        var workingFolder = Environment.CurrentDirectory;
+        Environment.CurrentDirectory = Environment.GetFolderPath(Environment.SpecialFolder.UserProfile);
+        try
+        {
+            Assert.False(checker.IsSafeLocation(Path.Combine("Intel", "..", "x.inf")));
+        }
+        finally
+        {
+            Environment.CurrentDirectory = workingFolder;
+        }
     }
 }

@@ -13,12 +13,12 @@ public class PathSecureLocationChecker : IPathSecureLocationChecker
 	{
 		try
 		{
-			var directoryPath = System.IO.Path.GetDirectoryName(path);
+			var directoryPath = System.IO.Path.GetDirectoryName(System.IO.Path.GetFullPath(path));
 			if (directoryPath == null) return false;
 
-			if (directoryPath.StartsWith(IntelProgramFilesLocation, StringComparison.OrdinalIgnoreCase)) return true;
+			if ((directoryPath + System.IO.Path.DirectorySeparatorChar).StartsWith(IntelProgramFilesLocation + System.IO.Path.DirectorySeparatorChar, StringComparison.OrdinalIgnoreCase)) return true;
 
-			return !Constants.UnsafeSpecialFoldersWithSubFolders.Any(f => Environment.GetFolderPath(f) is { Length: > 0 } folder && directoryPath.StartsWith(folder, StringComparison.OrdinalIgnoreCase))
+			return !Constants.UnsafeSpecialFoldersWithSubFolders.Any(f => Environment.GetFolderPath(f) is { Length: > 0 } folder && (directoryPath + System.IO.Path.DirectorySeparatorChar).StartsWith(folder + System.IO.Path.DirectorySeparatorChar, StringComparison.OrdinalIgnoreCase))
 				   && !Constants.UnsafeSpecialFolders.Any(f => directoryPath.Equals(Environment.GetFolderPath(f), StringComparison.OrdinalIgnoreCase));
 		}
 		catch (Exception ex)
