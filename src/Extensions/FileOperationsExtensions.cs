@@ -53,7 +53,7 @@ public static class FileOperationsExtensions
 
             var copiedFiles = CopyFiles(sourceDirectoryInfo, targetDirectoryInfo, copyOptions);
             // The top-level files are recorded here, and CopyDirectory records the DirectoryInfo
-            // of each subfolder it copies.
+            // of each subfolder it copies and the files copied into it.
             _copiedResources.AddRange(copiedFiles);
             foreach (DirectoryInfo dirInfo in sourceDirectoryInfo.GetDirectories())
             {
@@ -131,7 +131,7 @@ public static class FileOperationsExtensions
     }
 
     /// <summary>
-    /// Creates target\sourceName, records it, copies its files, then recurses into each subfolder
+    /// Creates target\sourceName, records it, copies and records its files, then recurses into each subfolder
     /// with the new folder as the target.
     /// </summary>
     private static void CopyDirectory(this DirectoryInfo sourceDirectoryInfo, DirectoryInfo targetDirectoryInfo, CopyOption copyOptions)
@@ -154,7 +154,7 @@ public static class FileOperationsExtensions
             CreateDirectoryIfDoesntExist(newDir);
             _copiedResources.Add(newDir);
 
-            CopyFiles(sourceDirectoryInfo, newDir, copyOptions);
+            _copiedResources.AddRange(CopyFiles(sourceDirectoryInfo, newDir, copyOptions));
             foreach (DirectoryInfo dirInfo in sourceDirectoryInfo.GetDirectories())
             {
                 CopyDirectory(dirInfo, newDir, copyOptions);

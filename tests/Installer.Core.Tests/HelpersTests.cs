@@ -60,11 +60,11 @@ public class HelpersTests
         var content = source.CopyContentOfDirectoryTo(target);
         Assert.True(File.Exists(Path.Combine(target.FullName, "top.txt")));
         Assert.True(File.Exists(Path.Combine(target.FullName, "inner", "deep.txt")));
-        Assert.Equal(2, content.Count);
+        Assert.Equal(3, content.Count);
 
         var whole = source.CopyDirectoryWithContentTo(target);
         Assert.True(File.Exists(Path.Combine(target.FullName, source.Name, "inner", "deep.txt")));
-        Assert.Equal(2, whole.Count);
+        Assert.Equal(4, whole.Count);
     }
 
     [Fact]
