@@ -1,5 +1,5 @@
 // Stand-in for System.Management's ManagementObject on non-Windows hosts: a WMI instance kept as a key of the registry stand-in
-// (HKEY_LOCAL_MACHINE\SOFTWARE\WmiStandIn\<namespace>\<Class>\<instance>), found by an object path Class.Key="value".
+// (HKEY_LOCAL_MACHINE\SOFTWARE\WmiStandIn\<namespace>\<Class>\<instance>), found by an object path Class.Key="value" (a backslash escapes the next character of the value).
 using System.Text.RegularExpressions;
 using Microsoft.Win32;
 
@@ -33,7 +33,7 @@ public class ManagementObject : ManagementBaseObject
     {
         var match = Regex.Match(path, @"^(\w+)\.(\w+)=([""'])(.*)\3$");
         return ManagementObjectSearcher.Instances(scope, match.Groups[1].Value, _ => true).FirstOrDefault(o => match.Success
-            && string.Equals(o[match.Groups[2].Value]?.ToString(), match.Groups[4].Value, StringComparison.OrdinalIgnoreCase))
+            && string.Equals(o[match.Groups[2].Value]?.ToString(), Regex.Replace(match.Groups[4].Value, @"\\(.)", "$1"), StringComparison.OrdinalIgnoreCase))
             ?? throw new InvalidOperationException($"Not found: {path}");
     }
 

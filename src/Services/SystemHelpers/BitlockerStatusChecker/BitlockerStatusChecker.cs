@@ -23,7 +23,7 @@ internal class BitlockerStatusChecker : IBitlockerStatusChecker
 			{
 				try
 				{
-					var deviceId = volumeObject["DeviceID"]?.ToString();
+					var deviceId = volumeObject["DeviceID"]?.ToString().Replace(@"\", @"\\");
 					var path = $"{classNameRuse}.DeviceID='{deviceId}'";
 
 					using var volume = new ManagementObject(winNameSpace, path, null);
