@@ -1,6 +1,7 @@
 /*
  * Reads a Windows service's image path from the registry, and changes its start mode through WMI's
- * Win32_Service ChangeStartMode method, addressing the service by its name.
+ * Win32_Service ChangeStartMode method, addressing the service by its name. A change that WMI
+ * refuses throws.
  */
 using System;
 using System.Globalization;
@@ -44,7 +45,7 @@ public static class ServiceExtension
 
         using (ManagementObject svc = new ManagementObject(string.Format(CultureInfo.InvariantCulture, ServicesPath, service.ServiceName)))
         {
-            svc.InvokeMethod("ChangeStartMode", new object[] { "Automatic" });
+            ThrowIfRefused(svc.InvokeMethod("ChangeStartMode", new object[] { "Automatic" }), service);
         }
     }
 
@@ -64,7 +65,18 @@ public static class ServiceExtension
         // as Automatic, Manual or Disabled.
         using (ManagementObject svc = new ManagementObject(string.Format(CultureInfo.InvariantCulture, ServicesPath, service.ServiceName)))
         {
-            svc.InvokeMethod("ChangeStartMode", new object[] { desiredStartupType });
+            ThrowIfRefused(svc.InvokeMethod("ChangeStartMode", new object[] { desiredStartupType }), service);
+        }
+    }
+
+    /// <summary>
+    /// ChangeStartMode returns 0 on success, else an error code such as 2 (access denied) or 21 (invalid parameter).
+    /// </summary>
+    private static void ThrowIfRefused(object returnValue, ServiceController service)
+    {
+        if (Convert.ToUInt32(returnValue, CultureInfo.InvariantCulture) != 0)
+        {
+            throw new InvalidOperationException($"Changing the start mode of {service.ServiceName} failed with code {returnValue}.");
         }
     }
 }

@@ -21,6 +21,7 @@ public class ServiceHelpersTests
     [Theory]
     [InlineData(null, "Auto")]
     [InlineData("Disabled", "Disabled")]
+    [InlineData("Sometimes", "Manual")]
     public void StartModeIsChangedThroughWmi(string? startupType, string expected)
     {
         SystemHelpersTests.UseRegistry(SystemHelpersTests.Wmi + @"Win32_Service\svc]
@@ -31,9 +32,13 @@ public class ServiceHelpersTests
         {
             service.EnableTheService();
         }
-        else
+        else if (startupType == expected)
         {
             service.SetStartupType(startupType);
+        }
+        else
+        {
+            Assert.Throws<InvalidOperationException>(() => service.SetStartupType(startupType));
         }
 
         using var wmiService = new ManagementObject("Win32_Service.Name=\"svc\"");
