@@ -62,7 +62,7 @@ public class DriverStoreInfFileSelector : IDriverStoreInfFileSelector
             }
 
             ICollection<IInfFile> unusedIntelDrivers = (await _driverStoreDriverCollector.IntelInfFiles)
-                .Where(i => i.InfFilePath.EndsWith(Path.GetFileName(driverInUse.InfFilePath), StringComparison.OrdinalIgnoreCase))
+                .Where(i => Path.GetFileName(i.InfFilePath).Equals(Path.GetFileName(driverInUse.InfFilePath), StringComparison.OrdinalIgnoreCase))
                 .Where(i => !i.InfFilePath.Equals(driverInUse.InfFilePath))
                 .ToList();
 
