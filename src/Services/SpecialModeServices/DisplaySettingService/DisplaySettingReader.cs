@@ -50,7 +50,7 @@ public class DisplaySettingReader : IDisplaySettingReader
 				FrameRate = dev.dmDisplayFrequency
 			};
 			Logger.Message(result ? "Setting current settings was successful." : "Setting current settings was failed.");
-			return actualDisplaySetting;
+			return result ? actualDisplaySetting : null;
 		}
 		catch (Exception e)
 		{
