@@ -92,7 +92,7 @@ public static class Logger
 
 	private static void AddLogFileToLogConfiguration(string logName, string logFilePath)
 	{
-		using var fileTarget = new FileTarget(logName)
+		var fileTarget = new FileTarget(logName)
 		{
 			FileName = logFilePath,
 			Layout = @"${date}|${level:uppercase=true}|${message} ${exception}|${logger}|${all-event-properties}",
