@@ -18,17 +18,20 @@ public static class ProcessExtensions
 
     public static Process GetParentProcess()
     {
-        return GetParentProcess(Process.GetCurrentProcess().Handle);
+        using var currentProcess = Process.GetCurrentProcess();
+        return GetParentProcess(currentProcess.Handle);
     }
 
     public static Process GetParentProcess(int id)
     {
-        return GetParentProcess(Process.GetProcessById(id).Handle);
+        using var process = Process.GetProcessById(id);
+        return GetParentProcess(process.Handle);
     }
 
     public static Process Parent(this Process process)
     {
-        return GetParentProcess(Process.GetProcessById(process.Id).Handle);
+        using var sameProcess = Process.GetProcessById(process.Id);
+        return GetParentProcess(sameProcess.Handle);
     }
 
     public static Process GetParentProcess(IntPtr handle)

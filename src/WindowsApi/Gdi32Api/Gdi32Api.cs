@@ -675,7 +675,7 @@ namespace Installer.Core.WindowsApi.Gdi32Api
 
                
                pGscEscapeData = Marshal.PtrToStructure<GFX_ESCAPE_FWU_QUERY_ACTIVE_CTX_INFO_DATA>(uPtr);
-               int headerSize = Marshal.SizeOf(typeof(GFX_ESCAPE_FWU_QUERY_ACTIVE_CTX_INFO_DATA)) - 2*4;
+               int headerSize = Marshal.SizeOf(typeof(GFX_ESCAPE_FWU_QUERY_ACTIVE_CTX_INFO_DATA)) - IntPtr.Size;
                
                int contextSize = Marshal.SizeOf(typeof(GFX_ESCAPE_FWU_ACTIVE_CTX_REC));
                IntPtr ptr = uPtr;
@@ -746,6 +746,8 @@ namespace Installer.Core.WindowsApi.Gdi32Api
 
                D3DKMT_CLOSEADAPTER closeAdapter = new D3DKMT_CLOSEADAPTER();
                closeAdapter.hAdapter = enumAdapters.Adapters[i].hAdapter;
+               D3DKMTCloseAdapter(ref closeAdapter);
+               closeAdapter.hAdapter = openAdapterFromLuid.hAdapter;
                D3DKMTCloseAdapter(ref closeAdapter);
             }
 
@@ -974,11 +976,16 @@ namespace Installer.Core.WindowsApi.Gdi32Api
                {
                   openAdapter = true;
                   device.is_open = true;
-                  device.hAdapter = enumAdapters.Adapters[i].hAdapter;
+                  device.hAdapter = windowsKmOpenAdapter.hAdapter;
                   pState.Devices[index] = device;           // set back the information
                   break;
                }
             }
+         }
+         for (uint i = 0; i < enumAdapters.NumAdapters; ++i)
+         {
+            D3DKMT_CLOSEADAPTER closeAdapter = new D3DKMT_CLOSEADAPTER() { hAdapter = enumAdapters.Adapters[i].hAdapter };
+            D3DKMTCloseAdapter(ref closeAdapter);
          }
 
          if (!openAdapter)

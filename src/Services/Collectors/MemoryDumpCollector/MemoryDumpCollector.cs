@@ -28,7 +28,7 @@ namespace Installer.Core.Services.Collectors.MemoryDumpCollector
                 string dumpTargetFullName = GetDumpTargetFullName(processName, dumpFileTargetDirectory);
                 Logger.Message($"Collecting memory dump file(type: {dumpType}, process: {processName}, location: \"{dumpTargetFullName}\").");
 
-                Process? process = Process.GetProcessesByName(processName).FirstOrDefault();
+                using Process? process = Process.GetProcessesByName(processName).FirstOrDefault();
                 if (process is null)
                 {
                     Logger.Error("Collecting memory dump file - FAILED. \"" + processName + "\" process does not exist.");
@@ -88,7 +88,7 @@ namespace Installer.Core.Services.Collectors.MemoryDumpCollector
         {
             try
             {
-                var currentProcess = Process.GetCurrentProcess();
+                using var currentProcess = Process.GetCurrentProcess();
                 var dumpFileTargetDirectory = GetDumpTargetDirectory();
                 string dumpTargetFullName = GetDumpTargetFullName(currentProcess.ProcessName, dumpFileTargetDirectory);
 

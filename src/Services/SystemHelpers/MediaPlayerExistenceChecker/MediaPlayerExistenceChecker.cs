@@ -21,7 +21,7 @@ public class MediaPlayerExistenceChecker : IMediaPlayerExistenceChecker
 
 			foreach (var wmpComponentKey in wmpComponentKeys)
 			{
-				var componentSubKey = baseKey.OpenSubKey(wmpComponentKey);
+				using var componentSubKey = baseKey.OpenSubKey(wmpComponentKey);
 				if (componentSubKey == null) continue;
 				var isInstalled = (int)(componentSubKey.GetValue("IsInstalled", 0) ?? 0);
 				if (isInstalled == 1)

@@ -10,9 +10,8 @@ namespace Installer.Core.Services.SystemHelpers.TestSigningChecker
         {
             try
             {
-                var systemStartOptions = Registry.LocalMachine
-                    .OpenSubKey(@"SYSTEM\CurrentControlSet\Control")?
-                    .GetValue("SystemStartOptions")?.ToString();
+                using var controlKey = Registry.LocalMachine.OpenSubKey(@"SYSTEM\CurrentControlSet\Control");
+                var systemStartOptions = controlKey?.GetValue("SystemStartOptions")?.ToString();
 
                 if (systemStartOptions != null)
                 {
