@@ -72,9 +72,7 @@ namespace Installer.Core.Services.Collectors.DriverCollector.InstallerDriverColl
                     throw new InvalidOperationException("Directory of the installer is NULL.");
                 }
 
-                const int maxFoldersInPath = 4;
-
-                int searchDepth = _mupFileExistenceChecker.MupFileExists ? maxFoldersInPath + 1 : maxFoldersInPath;
+                int searchDepth = _mupFileExistenceChecker.MupFileExists ? Constants.InstallerDirectoriesSearchDepthInMupMode : Constants.InstallerDirectorySearchDepth;
                 List<string> foundInfFiles = (from p in await Task.Run(() => _fileLocator.GetFiles(rootDirectory.FullName, "*.inf", searchDepth))
                                                                   .ConfigureAwait(false)
                                               where _pathSecureLocationChecker.IsSafeLocation(p)
