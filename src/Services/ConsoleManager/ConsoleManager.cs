@@ -59,9 +59,9 @@ public class ConsoleManager : IConsoleManager, IDisposable
         if ((_appStartupTypeDefiner.StartUpMode == StartUpType.CommandLinePrompt) ||
             (_appStartupTypeDefiner.StartUpMode == StartUpType.WindowsPowerShell))
         {
-            using var processInfo = Process.GetCurrentProcess();
+            using var currentProcess = Process.GetCurrentProcess();
 
-            using Process cliProc = _appStartupTypeDefiner.FindConsoleProcessInTree(processInfo);
+            using Process cliProc = _appStartupTypeDefiner.FindConsoleProcessInTree(currentProcess);
 
             if (Kernel32Api.SafeAttachConsole(cliProc.Id))
             {

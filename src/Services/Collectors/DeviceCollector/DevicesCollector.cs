@@ -80,8 +80,8 @@ namespace Installer.Core.Services.Collectors.DeviceCollector
                 return true;
             }
 
-            string? manufacturerIdValue = _devicePropertyGetter.TryGetProperty<string>(DevicePropertiesRepository.DeviceManufacturer, deviceInfo);
-            if (_manufacturerDefiner.IsIntelManufacturerName(manufacturerIdValue))
+            string? manufacturerNameValue = _devicePropertyGetter.TryGetProperty<string>(DevicePropertiesRepository.DeviceManufacturer, deviceInfo);
+            if (_manufacturerDefiner.IsIntelManufacturerName(manufacturerNameValue))
             {
                 return true;
             }

@@ -14,16 +14,16 @@ namespace Installer.Core.Services.Collectors.LanguageCollector
         {
             get
             {
-                if (!_pSupportedCultures.Any())
+                if (!_supportedCultures.Any())
                 {
-                    _pSupportedCultures = SupportedCulturesNames.Select(c => new CultureInfo(c)).ToList();
+                    _supportedCultures = SupportedCulturesNames.Select(c => new CultureInfo(c)).ToList();
                 }
 
-                return _pSupportedCultures;
+                return _supportedCultures;
             }
         }
 
-        private ICollection<CultureInfo> _pSupportedCultures = new List<CultureInfo>();
+        private ICollection<CultureInfo> _supportedCultures = new List<CultureInfo>();
         public HashSet<string> SupportedCulturesNames = new HashSet<string>(
         [
             "ar-SA",

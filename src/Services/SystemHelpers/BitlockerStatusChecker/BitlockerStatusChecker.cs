@@ -13,20 +13,20 @@ internal class BitlockerStatusChecker : IBitlockerStatusChecker
 		try
 		{
 			// WMI: Check for BitLocker driver volume
-			const string winNameSpace = @"root\cimv2\Security\MicrosoftVolumeEncryption";
-			const string classNameRuse = "Win32_EncryptableVolume";
-			const string query = $"SELECT * FROM {classNameRuse}";
+			const string wmiNamespace = @"root\cimv2\Security\MicrosoftVolumeEncryption";
+			const string className = "Win32_EncryptableVolume";
+			const string query = $"SELECT * FROM {className}";
 
-			using var searcher = new ManagementObjectSearcher(winNameSpace, query);
+			using var searcher = new ManagementObjectSearcher(wmiNamespace, query);
 
 			foreach (var volumeObject in searcher.Get().OfType<ManagementObject>())
 			{
 				try
 				{
 					var deviceId = volumeObject["DeviceID"]?.ToString().Replace(@"\", @"\\");
-					var path = $"{classNameRuse}.DeviceID='{deviceId}'";
+					var path = $"{className}.DeviceID='{deviceId}'";
 
-					using var volume = new ManagementObject(winNameSpace, path, null);
+					using var volume = new ManagementObject(wmiNamespace, path, null);
 
 					var methodResult = volume.InvokeMethod("GetProtectionStatus", null, null);
 					if (methodResult?["ProtectionStatus"] == null) continue;

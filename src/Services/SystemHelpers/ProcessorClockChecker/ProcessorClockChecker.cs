@@ -12,16 +12,16 @@ public class ProcessorClockChecker : IProcessorClockChecker
 	{
 		try
 		{
-			var treadsClocks = new List<uint>();
+			var processorClocks = new List<uint>();
 			using var searcher = new ManagementObjectSearcher("select MaxClockSpeed from Win32_Processor");
 			foreach (var cpu in searcher.Get())
 			{
 				if (cpu == null) continue;
 				var clock = (uint)cpu["MaxClockSpeed"];
 				if (clock == 0) continue;
-				treadsClocks.Add(clock);
+				processorClocks.Add(clock);
 			}
-			return treadsClocks.Where(s => s != 0).Min();
+			return processorClocks.Where(s => s != 0).Min();
 		}
 		catch (Exception ex)
 		{
