@@ -7,10 +7,10 @@ public class ServiceStatus
 	public SERVICE_STATUS SERVICE_STATUS;
 }
 
-public class ServiceAction(SC_ACTION sC_ACTION)
+public class ServiceAction(SC_ACTION scAction)
 {
 	public ActionType ActionType => (ActionType)SERVICE_ACTION.Type;
 	public TimeSpan ActionDelay => TimeSpan.FromMilliseconds(SERVICE_ACTION.Delay);
 
-	private SC_ACTION SERVICE_ACTION { get; set; } = sC_ACTION;
+	private SC_ACTION SERVICE_ACTION { get; set; } = scAction;
 }

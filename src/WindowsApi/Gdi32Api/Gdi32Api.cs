@@ -649,7 +649,7 @@ namespace Installer.Core.WindowsApi.Gdi32Api
       }
       public static List<GscContextInfo> GetGscContextInfo(ToolState pState, int numberOfCxts)
       {
-         var gscContentInfo = new List<GscContextInfo>();
+         var gscContextInfos = new List<GscContextInfo>();
          try
          {
             var escapeDataStore = (Marshal.SizeOf(typeof(GFX_ESCAPE_FWU_QUERY_ACTIVE_CTX_INFO_DATA)) +
@@ -682,10 +682,10 @@ namespace Installer.Core.WindowsApi.Gdi32Api
                ptr += headerSize;
                for (int i = 0; i < pGscEscapeData.RecordsFilled; i++)
                {
-                  GFX_ESCAPE_FWU_ACTIVE_CTX_REC gscContentData = Marshal.PtrToStructure<GFX_ESCAPE_FWU_ACTIVE_CTX_REC>(ptr);
-                  GscContextInfo gscContextInfo = new GscContextInfo(){ ProcessId = gscContentData.ProcessId,
-                     ProcessName = new string(gscContentData.ProcessName)};
-                  gscContentInfo.Add(gscContextInfo);
+                  GFX_ESCAPE_FWU_ACTIVE_CTX_REC gscContextRecord = Marshal.PtrToStructure<GFX_ESCAPE_FWU_ACTIVE_CTX_REC>(ptr);
+                  GscContextInfo gscContextInfo = new GscContextInfo(){ ProcessId = gscContextRecord.ProcessId,
+                     ProcessName = new string(gscContextRecord.ProcessName)};
+                  gscContextInfos.Add(gscContextInfo);
                   ptr += contextSize;
                }
 
@@ -695,7 +695,7 @@ namespace Installer.Core.WindowsApi.Gdi32Api
                Marshal.FreeHGlobal(uPtr);
             }
 
-            return gscContentInfo;
+            return gscContextInfos;
          }
          catch (Exception e)
          {
@@ -710,9 +710,9 @@ namespace Installer.Core.WindowsApi.Gdi32Api
          {
             // Setting up kernel mode interface
             int ret = KmOpenAdapter(ref pState, pState.SelectedAdapter);
-            OK_OR_RETURN_MSG(ret == 0, ret, $"Failed to open selected adapter {pState.SelectedAdapter}\n");
+            ThrowIfNotOk(ret == 0, ret, $"Failed to open selected adapter {pState.SelectedAdapter}\n");
             ret = KmCreateDevice(ref pState, pState.SelectedAdapter);
-            OK_OR_RETURN_MSG(ret == 0, ret, $"Failed to create device for selected adapter {pState.SelectedAdapter}\n");
+            ThrowIfNotOk(ret == 0, ret, $"Failed to create device for selected adapter {pState.SelectedAdapter}\n");
 
             return 0;
          }
@@ -938,7 +938,7 @@ namespace Installer.Core.WindowsApi.Gdi32Api
          return STATUS_SUCCESS;
       }
 
-      private static void OK_OR_RETURN_MSG(bool condition, int ret, string message)
+      private static void ThrowIfNotOk(bool condition, int ret, string message)
       {
          if (!condition)
          {
