@@ -6,8 +6,8 @@ namespace Installer.Core.Utilities;
 
 public static class ResultHelpers
 {
-    public static GeneralResult GeneralSuccessfulResult => GetGeneralResult(OperationResult.Success, RebootType.NoReboot, "Operation was successful.");
-    public static DriverResult DriverSuccessfulResult => GetDriverResult(OperationResult.Success, RebootType.NoReboot, null, "Operation was successful.");
+    public static GeneralResult GeneralSuccessfulResult => GetGeneralResult(OperationResult.Success, RebootType.NoReboot, Constants.SuccessfulOperationMsg);
+    public static DriverResult DriverSuccessfulResult => GetDriverResult(OperationResult.Success, RebootType.NoReboot, null, Constants.SuccessfulOperationMsg);
 
     public static DriverResult GetDriverResult(OperationResult operationResult= OperationResult.Success, RebootType reboot = RebootType.NoReboot, Win32Exception?
         winApiReturnCode = null, string resultMessage = "")

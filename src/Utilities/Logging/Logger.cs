@@ -131,9 +131,9 @@ public static class Logger
 
 	private static void LogMessageToEventLog(string message, EventLogEntryType eventLogEntryType)
 	{
-		using var eventLog = new EventLog("Application")
+		using var eventLog = new EventLog(Constants.EventLogChannelName)
 		{
-			Source = "Installer"
+			Source = Constants.EventLogSourceAppName
 		};
 		eventLog?.WriteEntry(message, eventLogEntryType);
 	}

@@ -6,7 +6,7 @@ namespace Installer.Core.Services.SystemHelpers.SystemDeterminer
     {
         public bool IsAnyWindowsServer()
         {
-            using var key = Registry.LocalMachine.OpenSubKey(@"SOFTWARE\Microsoft\Windows NT\CurrentVersion");
+            using var key = Registry.LocalMachine.OpenSubKey(Constants.OSTypeSubPath);
             if (key?.GetValue("ProductName") is string productName &&
                 (productName.Contains("Server") || productName.Contains("Windows Server"))) return true;
 
