@@ -768,8 +768,7 @@ namespace Installer.Core.WindowsApi.Gdi32Api
          kmtAdapterQueryInfo.hAdapter = hAdapter;
          kmtAdapterQueryInfo.pPrivateDriverData = pPrivateData;
          kmtAdapterQueryInfo.PrivateDriverDataSize = PrivateDataSize;
-         var res = D3DKMTQueryAdapterInfo(ref kmtAdapterQueryInfo);
-         return res;
+         return D3DKMTQueryAdapterInfo(ref kmtAdapterQueryInfo);
       }
 
       private static NTSTATUS QueryAdapterInfo<T>(uint hAdapter, KMTQUERYADAPTERINFOTYPE type, ref T pDataStorage)

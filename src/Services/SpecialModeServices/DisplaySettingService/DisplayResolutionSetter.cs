@@ -58,7 +58,6 @@ public class DisplayResolutionSetter : IDisplayResolutionSetter
 
 	private static IOperationResult ApplySetting(DisplaySetting setting)
 	{
-		var result = User32.SafeChangeDisplaySettings(setting.Width, setting.Height, setting.BitsPerPixel, setting.FrameRate);
-		return result;
+		return User32.SafeChangeDisplaySettings(setting.Width, setting.Height, setting.BitsPerPixel, setting.FrameRate);
 	}
 }

@@ -84,9 +84,7 @@ namespace Installer.Core.Services.Collectors.DriverCollector.InstallerDriverColl
                     return new List<FileInfo>();
                 }
 
-                var infFilesInfo = new List<FileInfo>((from path in foundInfFiles select new FileInfo(path)).ToList());
-
-                return infFilesInfo;
+                return (from path in foundInfFiles select new FileInfo(path)).ToList();
             }
             catch (Exception e)
             {

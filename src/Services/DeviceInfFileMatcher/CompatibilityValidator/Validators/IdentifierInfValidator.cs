@@ -17,10 +17,8 @@ public class IdentifierInfValidator : IIdentifierInfValidator
             ThrowExceptionIfDeviceIsNull(device);
             ThrowExceptionIfModelSectionIsNullOrEmpty(modelsSection);
 
-            ModelsEntry result = FindTheLongestSupportedIdentifier(device.HardwareIds, modelsSection.ModelsEntries)
+            return FindTheLongestSupportedIdentifier(device.HardwareIds, modelsSection.ModelsEntries)
                 ?? FindTheLongestPartlySupportedIdentifier(device.HardwareIds, modelsSection.ModelsEntries);
-
-            return result;
         }
         catch (Exception e)
         {
