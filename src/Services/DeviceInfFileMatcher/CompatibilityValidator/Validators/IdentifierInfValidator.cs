@@ -30,12 +30,12 @@ public class IdentifierInfValidator : IIdentifierInfValidator
 
     private static ModelsEntry FindTheLongestSupportedIdentifier(IEnumerable<IIdentifier> devicePciIdentifiers, IEnumerable<ModelsEntry> infSupportedIdentifiers)
     {
-        foreach (string did in devicePciIdentifiers.OrderByDescending(d => d.ToString().Length).Select(d => d.ToString()))
+        foreach (string deviceId in devicePciIdentifiers.OrderByDescending(d => d.ToString().Length).Select(d => d.ToString()))
         {
             foreach (ModelsEntry modelsEntry in infSupportedIdentifiers.OrderByDescending(i => i.HardwareId?.ToString().Length ?? 0))
             {
-                if (did is not null && modelsEntry.HardwareId is not null
-                    && did.Equals(modelsEntry.HardwareId.ToString(), StringComparison.OrdinalIgnoreCase))
+                if (deviceId is not null && modelsEntry.HardwareId is not null
+                    && deviceId.Equals(modelsEntry.HardwareId.ToString(), StringComparison.OrdinalIgnoreCase))
                 {
                     return modelsEntry;
                 }
@@ -49,9 +49,9 @@ public class IdentifierInfValidator : IIdentifierInfValidator
     {
         var modelsEntries = infSupportedIdentifiers.OrderByDescending(i => i.HardwareId?.ToString().Length ?? 0);
 
-        return modelsEntries.FirstOrDefault(sEnt =>
-            sEnt.HardwareId is not null && devicePciIdentifiers.Any(did =>
-                did.ToString().Contains(sEnt.HardwareId.ToString(), StringComparison.OrdinalIgnoreCase)));
+        return modelsEntries.FirstOrDefault(modelsEntry =>
+            modelsEntry.HardwareId is not null && devicePciIdentifiers.Any(deviceId =>
+                deviceId.ToString().Contains(modelsEntry.HardwareId.ToString(), StringComparison.OrdinalIgnoreCase)));
     }
 
     private static void ThrowExceptionIfDeviceIsNull(IDevice device)
