@@ -29,7 +29,7 @@ public class GfxWorkstationTypeLoader : IDisplayLoader
 
     private static string ExtractDeviceId(string hardwareId)
     {
-        const string pattern = @"DEV_(\w{4})";
+        const string pattern = DeviceIdPrefix + @"(\w{4})";
         Match match = Regex.Match(hardwareId, pattern);
 
         if (match.Success)
@@ -42,7 +42,7 @@ public class GfxWorkstationTypeLoader : IDisplayLoader
 
     private bool IsDeviceIdWorkstation(string deviceId)
     {
-        const string pattern = @"56B[0-9]";
+        const string pattern = WorkstationDeviceIdPrefix + "[0-9]";
         return Regex.IsMatch(deviceId, pattern);
     }
 }
